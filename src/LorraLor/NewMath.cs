@@ -7,10 +7,10 @@ namespace LorraLor
     {
         public double x;
         public double y;
-        public Coords(double p1, double p2)//建構式
+        public Coords(double x, double y)//建構式
         {
-            x = p1;
-            y = p2;
+            this.x = x;
+            this.y = y;
         }
     }
     public struct SensorPoint
@@ -19,12 +19,12 @@ namespace LorraLor
         public double y;
         public double r;
         public double tick;
-        public SensorPoint(double p1, double p2, double p3, double p4)
+        public SensorPoint(double x, double y, double r, double tick)
         {
-            x = p1;
-            y = p2;
-            r = p3;
-            tick = p4;
+            this.x = x;
+            this.y = y;
+            this.r = r;
+            this.tick = tick;
         }
     }
     public class NewMath
