@@ -630,7 +630,6 @@ namespace LorraLor
         }
         private Coords NodalPoint(int a, int b, int c, double d)
         {
-            Coords tempCoords = new Coords();
             double p, q, k, _distance;
             double x1, x2, y1, y2, x3, y3;
             p = _sensor[b].x - _sensor[a].x;
@@ -701,10 +700,7 @@ namespace LorraLor
                     y3 = y2;
                 }
             }
-            tempCoords.x = x3;
-            tempCoords.y = y3;
-
-            return tempCoords;
+            return new Coords(x3, y3);
         }
 
         #endregion
@@ -719,11 +715,10 @@ namespace LorraLor
 
         private double PointsDistance(Coords a, Coords b)
         {
-            double d, y, x;
+            double y, x;
             x = b.x - a.x;
             y = b.y - a.y;
-            d = Math.Sqrt(x * x + y * y);
-            return d;
+            return Math.Sqrt(x * x + y * y);
         }
         #endregion
         #region IntersectPoint2D
@@ -856,8 +851,7 @@ namespace LorraLor
 
         public double[] TestCode_c(int x,int y)
         {
-            double[] tsset = new double[2] { x * _const_pixel2mm.x, y * _const_pixel2mm.y };
-            return tsset;
+            return new double[2] { x * _const_pixel2mm.x, y * _const_pixel2mm.y };
         }
 
         #region CASE Code
