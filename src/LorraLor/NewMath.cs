@@ -436,7 +436,7 @@ namespace LorraLor
                 this.InternalPointsDistance(_target_nodal);
 
                 #region
-                double point_Distance = 0;
+                double min_distance = 0;
                 double _offset = 0;
                 double adj_radius = 0;
                 int each_count = 0;
@@ -446,33 +446,33 @@ namespace LorraLor
                 {
                     if (point_distance[0] < point_distance[1])
                     {
-                        point_Distance = point_distance[0];
+                        min_distance = point_distance[0];
                     }
                     else
                     {
-                        point_Distance = point_distance[1];
+                        min_distance = point_distance[1];
                     }
-                    if (point_distance[2] < point_Distance)
-                        point_Distance = point_distance[2];
-                    if (point_distance[3] < point_Distance)
-                        point_Distance = point_distance[3];
+                    if (point_distance[2] < min_distance)
+                        min_distance = point_distance[2];
+                    if (point_distance[3] < min_distance)
+                        min_distance = point_distance[3];
 
-                    if (point_Distance > 0.5)
+                    if (min_distance > 0.5)
                     {
                         each_count++;
-                        if (point_Distance > 5)
+                        if (min_distance > 5)
                         {
-                            adj_radius = point_Distance / 5;
+                            adj_radius = min_distance / 5;
                         }
-                        else if (point_Distance > 3)
+                        else if (min_distance > 3)
                         {
                             adj_radius = 1.5;
                         }
-                        else if (point_Distance > 2)
+                        else if (min_distance > 2)
                         {
                             adj_radius = 1.0;
                         }
-                        else if (point_Distance > 1)
+                        else if (min_distance > 1)
                         {
                             adj_radius = 0.5;
                         }
